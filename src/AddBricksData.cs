@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Play.Scene.Impl.Battle
+{
+    public class AddBricksData
+    {
+        public List<int> positions;
+    }
+}

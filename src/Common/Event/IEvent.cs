@@ -1,0 +1,10 @@
+namespace Common.Event
+{
+    public interface IEvent
+    {
+        object Data
+        {
+            get;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Common.Touch
+{
+    public class TouchData
+    {
+        public Vector2 position;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Common.Touch
+{
+    public enum TouchEvent
+    {
+        TouchStart,
+        TouchMove,
+        TouchEnd,
+        TouchZoom
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Touch
+{
+    public class TouchMoveData : TouchData
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Play.Scene.Impl.Battle
+{
+    public enum SceneState
+    {
+        WAITING,
+        WARNING,
+        DROP
+    }
+}
