@@ -75,6 +75,12 @@ namespace Play.Scene.Impl.Battle
                 mControllers[i].OnLeaveScene();
             }
             mPanel.Dispose();
+            mEventDispatcher.RemoveEventListener("pre_start", OnPreStart);
+            mEventDispatcher.RemoveEventListener("start", OnStart);
+            mEventDispatcher.RemoveEventListener("finish", OnFinish);
+            mEventDispatcher.RemoveEventListener("click_fail", OnClickFail);
+            Model.RemoveEventListener(BattleModelEvent.ShapeUpdate, OnShapeUpdate);
+            Model.RemoveEventListener(BattleModelEvent.TargetPositionUpdate, OnTargetPositionUpdate);
             TouchManager.Instance.RemoveEventListener(TouchEvent.TouchEnd, OnTouchEnd);
         }
 
