@@ -188,11 +188,16 @@ namespace UnityEngine
                 {
                     if (direction[i] == 0)
                     {
-                        exit = Math.Abs(origin[i]) > 0.5f ? float.NegativeInfinity : exit;
+                        if (Math.Abs(origin[i]) > 0.5f)
+                        {
+                            exit = float.NegativeInfinity;
+                        }
                         continue;
                     }
-                    float near = Math.Min((-0.5f - origin[i]) / direction[i], (0.5f - origin[i]) / direction[i]);
-                    float far = Math.Max((-0.5f - origin[i]) / direction[i], (0.5f - origin[i]) / direction[i]);
+                    float low = (-0.5f - origin[i]) / direction[i];
+                    float high = (0.5f - origin[i]) / direction[i];
+                    float near = Math.Min(low, high);
+                    float far = Math.Max(low, high);
                     if (near > enter)
                     {
                         enter = near;
