@@ -65,6 +65,7 @@ namespace Play.Scene.Impl.Battle
         };
         private int mRangeIndex;
         private Material mPillarMaterial;
+        private Material mBaseMaterial;
 
         private const float WAITING_TIME = 2f;
         private const float WARNING_TIME = 2f;
@@ -105,6 +106,10 @@ namespace Play.Scene.Impl.Battle
         
         private void OnPreStart(IEvent evt)
         {
+            for (int i = 0; i < mMaterials.Count; i++)
+            {
+                Object.Destroy(mMaterials[i]);
+            }
             mMaterials.Clear();
             AddMaterials();
             ClearReviewEffect();
@@ -130,6 +135,8 @@ namespace Play.Scene.Impl.Battle
         private void OnFinish(IEvent evt)
         {
             mIsStart = false;
+            StopWarningSound();
+            ClearWarningEffect();
         }
 
         private void OnTargetPositionUpdate(IEvent evt)
@@ -348,6 +355,7 @@ namespace Play.Scene.Impl.Battle
                 {
                     baseMaterial = new Material(meshRenderer.sharedMaterial);
                     baseMaterial.SetColor("_Color", COLOR_RANGES[mRangeIndex].from);
+                    mBaseMaterial = baseMaterial;
                 }
                 meshRenderer.sharedMaterial = baseMaterial;
                 Vector3 position = battleScene.GetBottom(i);
@@ -383,6 +391,11 @@ namespace Play.Scene.Impl.Battle
 
         private void ClearGroups()
         {
+            if (mBaseMaterial != null)
+            {
+                Object.Destroy(mBaseMaterial);
+                mBaseMaterial = null;
+            }
             for (int i = 0; i < mGroups.Length; i++)
             {
                 if (mGroups[i] != null)

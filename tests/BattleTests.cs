@@ -142,6 +142,12 @@ namespace Tests
             Assert.Equal(cells, Model.Grid.Count(height => height == 1));
             Assert.Equal(0, Model.Grid[Model.TargetPosition]);
             Assert.Equal(0, Count("animation: Base Layer.Close"));
+
+            Wait(1.8f);
+            Model.AddBricks(new List<int> { Model.TargetPosition });
+            Assert.Equal(1, Count("animation: Base Layer.Close"));
+            Assert.Equal(2, Count("sound stop: audio/sound_warning"));
+            Assert.Empty(Shown("warning(Clone)"));
         }
 
         [Fact]

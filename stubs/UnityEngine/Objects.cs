@@ -18,8 +18,13 @@ namespace UnityEngine
             return copy;
         }
 
-        public static void Destroy(GameObject gameObject)
+        public static void Destroy(Object original)
         {
+            // Only a scene object has anything to undo here.
+            if (!(original is GameObject gameObject))
+            {
+                return;
+            }
             foreach (MonoBehaviour behaviour in gameObject.Components<MonoBehaviour>())
             {
                 behaviour.Call("OnDestroy");
