@@ -129,7 +129,7 @@ namespace Play.Scene.Impl.Battle
             mTime = 0;
             UpdateDropBrick();
             // A preview is shown as soon as the round starts, before the first wait ends.
-            UpdateRewviewEffect();
+            UpdateReviewEffect();
         }
 
         private void OnFinish(IEvent evt)
@@ -146,7 +146,7 @@ namespace Play.Scene.Impl.Battle
             if (mState == SceneState.WAITING)
             {
                 UpdateDropBrick();
-                UpdateRewviewEffect();
+                UpdateReviewEffect();
             }
         }
 
@@ -219,7 +219,7 @@ namespace Play.Scene.Impl.Battle
             }
         }
 
-        private void UpdateRewviewEffect()
+        private void UpdateReviewEffect()
         {
             ClearReviewEffect();
 
@@ -321,7 +321,7 @@ namespace Play.Scene.Impl.Battle
             // Drop tiles are worked out again from the new heights and the new shape set at
             // warning time.
             UpdateDropBrick();
-            UpdateRewviewEffect();
+            UpdateReviewEffect();
         }
 
         private void AddMaterials()
