@@ -126,14 +126,14 @@ namespace Play.Scene.Impl.Battle
             // A tap counts only if the finger lifts without moving more than 50 screen units and
             // without a zoom gesture.
             mEnableTouch = true;
-            mTouchPosition = (Vector3)((TouchData)evt.Data).position;
+            mTouchPosition = ((TouchData)evt.Data).position;
         }
 
         private void OnTouchMove(IEvent evt)
         {
             if (!mIsStart)
                 return;
-            if (Vector3.Distance((Vector3)((TouchMoveData)evt.Data).position, mTouchPosition) > 50f)
+            if (Vector3.Distance(((TouchMoveData)evt.Data).position, mTouchPosition) > 50f)
                 mEnableTouch = false;
         }
 
@@ -150,8 +150,7 @@ namespace Play.Scene.Impl.Battle
                 // sides of columns are ignored.
                 if (hit.normal != Vector3.up)
                     return;
-                Vector3 point = hit.point;
-                int gridPos = battleScene.GetGridPosition(point);
+                int gridPos = battleScene.GetGridPosition(hit.point);
                 if (gridPos < 0)
                     return;
                 // 判断结果并送出事件
