@@ -281,7 +281,6 @@ namespace Play.Scene.Impl.Battle
                 // A column's pre-drop height picks the new pillar's material, so the shade follows
                 // the level.
                 int prev = model.Grid[position];
-                int next = prev;
                 Vector3 top = battleScene.GetTop(position);
 
                 GameObject pillar = PILLAR_POOL.Create();
@@ -291,10 +290,10 @@ namespace Play.Scene.Impl.Battle
                 sequence.Join(pillar.transform.DOMove(top, 0.2f));
                 // Columns taller than the materials list get another batch of ten from a freshly
                 // drawn range.
-                if (next >= mMaterials.Count)
+                if (prev >= mMaterials.Count)
                     AddMaterials();
                 MeshRenderer meshRenderer = pillar.transform.Find("Pillar").GetComponent<MeshRenderer>();
-                meshRenderer.sharedMaterial = mMaterials[next];
+                meshRenderer.sharedMaterial = mMaterials[prev];
 
                 mPillars[position].Add(pillar);
             }
@@ -344,20 +343,18 @@ namespace Play.Scene.Impl.Battle
         private void CreateGroups()
         {
             int gridLength = model.Grid.Length;
-            Material baseMaterial = null;
             for (int i = 0; i < gridLength; i++)
             {
                 GameObject group = GROUP_POOL.Create();
                 MeshRenderer meshRenderer = group.transform.Find("Cube").GetComponent<MeshRenderer>();
                 // One material is created and shared by every base tile; it uses the range's
                 // 'from' colour, which no pillar shade repeats.
-                if (baseMaterial == null)
+                if (mBaseMaterial == null)
                 {
-                    baseMaterial = new Material(meshRenderer.sharedMaterial);
-                    baseMaterial.SetColor("_Color", COLOR_RANGES[mRangeIndex].from);
-                    mBaseMaterial = baseMaterial;
+                    mBaseMaterial = new Material(meshRenderer.sharedMaterial);
+                    mBaseMaterial.SetColor("_Color", COLOR_RANGES[mRangeIndex].from);
                 }
-                meshRenderer.sharedMaterial = baseMaterial;
+                meshRenderer.sharedMaterial = mBaseMaterial;
                 Vector3 position = battleScene.GetBottom(i);
                 group.transform.position = position;
                 mGroups[i] = group;
