@@ -365,12 +365,12 @@ namespace Play.Scene.Impl.Battle
         {
             for (int i = 0; i < model.Grid.Length; i++)
             {
-                int group = model.Grid[i];
+                int height = model.Grid[i];
                 // A value of zero or less means the column has no pillars.
-                if (group <= 0)
+                if (height <= 0)
                     continue;
                 Vector3 position = battleScene.GetBottom(i);
-                for (int j = 0; j < group; j++)
+                for (int j = 0; j < height; j++)
                 {
                     GameObject pillar = PILLAR_POOL.Create();
                     // Pillars stack from the bottom, one item height apiece.
