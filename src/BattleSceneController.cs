@@ -95,7 +95,7 @@ namespace Play.Scene.Impl.Battle
             {
                 mPillars[i] = new List<GameObject>(10);
             }
-            mMaterials = new List<Material>(10);
+            mMaterials = new List<Material>(COLOR_RANGE_COUNT);
 
             eventDispatcher.AddEventListener("pre_start", OnPreStart);
             eventDispatcher.AddEventListener("start", OnStart);
